@@ -21,17 +21,17 @@ namespace ChartApplication.Controllers
         [HttpGet]
         public ActionResult Save(string id)
         {
-           
+            ResultModel result = null;
             if(!string.IsNullOrEmpty(id))
             {
-                var result = _resultService.GetResult(id);
+                result = _resultService.GetResult(id);
             }
 
             var results = _resultService.GetResults();
 
             ViewData["results"] = results;
 
-            return View("Save");
+            return View("Save", result);
         }
         [HttpPost]
         public ActionResult Save(ResultModel result)

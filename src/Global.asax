@@ -1,0 +1,1 @@
+<%@ Application Inherits="ChartApplication.MvcApplication" Language="C#" %>
