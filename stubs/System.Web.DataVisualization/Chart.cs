@@ -122,8 +122,6 @@ namespace System.Web.UI.DataVisualization.Charting
 
     public class Series
     {
-        private readonly Dictionary<string, string> _customProperties = new Dictionary<string, string>();
-
         public string Name { get; set; }
         public bool IsValueShownAsLabel { get; set; }
         public Color Color { get; set; }
@@ -132,9 +130,10 @@ namespace System.Web.UI.DataVisualization.Charting
         public string ChartArea { get; set; }
         public List<DataPoint> Points { get; } = new List<DataPoint>();
 
+        // Custom properties such as DrawingStyle are taken; the stand-in draws every series in one plain style.
         public string this[string name]
         {
-            set { _customProperties[name] = value; }
+            set { }
         }
     }
 
