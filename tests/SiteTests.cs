@@ -9,10 +9,10 @@ using Xunit;
 
 namespace ChartApplication.Tests
 {
-    // Goes over HTTP to the site as ./start runs it; SITE_ADDRESS points the tests elsewhere.
+    // Goes over HTTP to the site as ./start runs it.
     public class SiteTests
     {
-        private static readonly string Site = Environment.GetEnvironmentVariable("SITE_ADDRESS") ?? "http://127.0.0.1:8080/";
+        private const string Site = "http://127.0.0.1:8080/";
         private readonly string _id = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
         private static string Get(string path)
@@ -25,6 +25,20 @@ namespace ChartApplication.Tests
         {
             using (var web = new WebClient())
                 return Encoding.UTF8.GetString(web.UploadValues(Site + "Result/Save", new NameValueCollection { { "ID", id }, { "GPA", gpa } }));
+        }
+
+        private static string Remove(string id, bool withToken = true)
+        {
+            using (var web = new WebClient())
+            {
+                var form = new NameValueCollection { { "id", id } };
+                if (withToken)
+                {
+                    form["__RequestVerificationToken"] = Regex.Match(web.DownloadString(Site), "Token\" type=\"hidden\" value=\"([^\"]*)").Groups[1].Value;
+                    web.Headers["Cookie"] = Regex.Match(web.ResponseHeaders["Set-Cookie"], "__RequestVerificationToken=[^;]*").Value;
+                }
+                return Encoding.UTF8.GetString(web.UploadValues(Site + "Result/Remove", form));
+            }
         }
 
         private static string Row(string id, string gpa)
@@ -53,8 +67,8 @@ namespace ChartApplication.Tests
             page = Get("");
             Assert.Contains(Row(_id + "a", "3.9"), page);
             Assert.DoesNotContain(Row(_id + "a", "2.5"), page);
-            Get("Result/Remove/" + _id + "a");
-            Get("Result/Remove/" + _id + "b");
+            Remove(_id + "a");
+            Remove(_id + "b");
         }
 
         [Fact]
@@ -74,7 +88,7 @@ namespace ChartApplication.Tests
             var page = Get("Result/Save/" + _id);
             Assert.Contains("value=\"" + _id + "\"", page);
             Assert.Contains("value=\"3.1\"", page);
-            Get("Result/Remove/" + _id);
+            Remove(_id);
         }
 
         [Fact]
@@ -82,18 +96,21 @@ namespace ChartApplication.Tests
         {
             Save(_id + "a", "2.0");
             Save(_id + "b", "3.0");
-            var page = Get("Result/Remove/" + _id + "a");
+            Assert.Throws<WebException>(() => Get("Result/Remove/" + _id + "a"));
+            Assert.Throws<WebException>(() => Remove(_id + "a", false));
+            var page = Remove(_id + "a");
             Assert.DoesNotContain(Row(_id + "a", "2.0"), page);
             Assert.Contains(Row(_id + "b", "3.0"), page);
-            Assert.Contains(Row(_id + "b", "3.0"), Get("Result/Remove/" + _id + "x"));
-            Get("Result/Remove/" + _id + "b");
+            Assert.Contains(Row(_id + "b", "3.0"), Remove(_id + "x"));
+            Remove(_id + "b");
         }
 
         [Fact]
         public void ChartIsAPngWithOnePointPerResult()
         {
             Save(_id, "4.0");
-            var results = Regex.Matches(Get(""), "<tr>").Count;
+            Save(_id + "n", "n/a");
+            var results = Regex.Matches(Get(""), "<td>[0-9.]+</td><td><button").Count;
             foreach (var chartType in new[] { "Column", "Bar", "Pie" })
             {
                 using (var web = new WebClient())
@@ -105,14 +122,13 @@ namespace ChartApplication.Tests
                     var columns = 0;
                     var seriesColor = Color.FromArgb(198, 99, 99).ToArgb();
                     for (var x = 1; x < chart.Width; x++)
-                    {
                         if (chart.GetPixel(x, 273).ToArgb() == seriesColor && chart.GetPixel(x - 1, 273).ToArgb() != seriesColor)
                             columns++;
-                    }
                     Assert.Equal(results, columns);
                 }
             }
-            Get("Result/Remove/" + _id);
+            Remove(_id);
+            Remove(_id + "n");
         }
     }
 }

@@ -48,7 +48,8 @@ namespace ChartApplication.Controllers
 
             var ms = new MemoryStream();
             chart.SaveImage(ms);
-            return File(ms.GetBuffer(), "image/png");
+            chart.Dispose();
+            return File(ms.ToArray(), "image/png");
         }
         
         [NonAction]
@@ -97,10 +98,13 @@ namespace ChartApplication.Controllers
 
             foreach (var result in results)
             {
+                double gpa;
+                if (!double.TryParse(result.GPA, out gpa))
+                    continue;
                 var point = new DataPoint
                                 {
                                     AxisLabel = result.ID,
-                                    YValues = new[] { double.Parse(result.GPA) }
+                                    YValues = new[] { gpa }
                                 };
                 series.Points.Add(point);
             }

@@ -52,6 +52,7 @@ namespace ChartApplication.Controllers
             ViewData["results"] = results;
             return View();
         }
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult Remove(string id)
         {
             if(!string.IsNullOrEmpty(id))

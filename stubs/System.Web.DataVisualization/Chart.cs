@@ -21,7 +21,7 @@ namespace System.Web.UI.DataVisualization.Charting
     public enum Docking { Bottom }
     public enum LegendStyle { Row }
 
-    public class Chart
+    public class Chart : IDisposable
     {
         public int Width { get; set; }
         public int Height { get; set; }
@@ -40,6 +40,15 @@ namespace System.Web.UI.DataVisualization.Charting
         public List<Legend> Legends { get; } = new List<Legend>();
         public List<Series> Series { get; } = new List<Series>();
         public List<ChartArea> ChartAreas { get; } = new List<ChartArea>();
+
+        // Releases the fonts it was given.
+        public void Dispose()
+        {
+            var fonts = Titles.Select(t => t.Font).Concat(Legends.Select(l => l.Font))
+                .Concat(ChartAreas.SelectMany(a => new[] { a.AxisX.LabelStyle.Font, a.AxisY.LabelStyle.Font }));
+            foreach (var font in fonts)
+                font?.Dispose();
+        }
 
         public void SaveImage(Stream stream)
         {

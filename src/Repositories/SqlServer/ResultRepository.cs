@@ -10,7 +10,7 @@ namespace ChartApplication.Repositories.SqlServer
         {
             using (var dataContext = new ChartDataContext())
             {
-                var theResult = dataContext.Results.FirstOrDefault(p => p.ID == result.ID);
+                var theResult = dataContext.Results.FirstOrDefault(p => p.ID == result.ID.Trim());
                 if (theResult == null)
                 {
                     theResult = new Result { ID = result.ID.Trim() };
