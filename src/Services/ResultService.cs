@@ -13,9 +13,9 @@ namespace ChartApplication.Services
             _resultRepository = new TheService().ResultRepository;
         }
 
-        public ResultModel SaveResult(ResultModel people)
+        public ResultModel SaveResult(ResultModel result)
         {
-            return _resultRepository.SaveResult(people);
+            return _resultRepository.SaveResult(result);
         }
 
         public IList<ResultModel> GetResults()
