@@ -68,17 +68,15 @@ namespace ChartApplication.Controllers
         [NonAction]
         public Legend CreateLegend()
         {
-            var legend = new Legend
-                            {
-                                Name = "Result Chart",
-                                Docking = Docking.Bottom,
-                                Alignment = System.Drawing.StringAlignment.Center,
-                                BackColor = System.Drawing.Color.Transparent,
-                                Font = new System.Drawing.Font(new System.Drawing.FontFamily("Trebuchet MS"), 9),
-                                LegendStyle = LegendStyle.Row
-                            };
-            
-            return legend;
+            return new Legend
+                       {
+                           Name = "Result Chart",
+                           Docking = Docking.Bottom,
+                           Alignment = System.Drawing.StringAlignment.Center,
+                           BackColor = System.Drawing.Color.Transparent,
+                           Font = new System.Drawing.Font(new System.Drawing.FontFamily("Trebuchet MS"), 9),
+                           LegendStyle = LegendStyle.Row
+                       };
         }
         
         [NonAction]
