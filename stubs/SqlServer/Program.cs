@@ -122,7 +122,6 @@ namespace SqlServer
 
         private static void Execute(BinaryWriter reply, SqliteConnection sqlite, string sql, List<SqliteParameter> values, byte done)
         {
-            sql = Regex.Replace(sql, @"CONVERT\(NVarChar\(MAX\),(.*?)\)", "$1");
             var top = Regex.Match(sql, @"TOP \((\d+)\) ");
             if (top.Success)
                 sql = sql.Remove(top.Index, top.Length) + " LIMIT " + top.Groups[1].Value;

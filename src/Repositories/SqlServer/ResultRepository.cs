@@ -57,7 +57,7 @@ namespace ChartApplication.Repositories.SqlServer
             return results.Select(p => new ResultModel
                                            {
                                                ID = p.ID,
-                                               GPA = p.GPA.ToString()
+                                               GPA = p.GPA
 
                                            });
         }
