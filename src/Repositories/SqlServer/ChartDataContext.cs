@@ -8,7 +8,7 @@ using System.Linq.Expressions;
 
 namespace ChartApplication.Repositories.SqlServer
 {
-    [global::System.Data.Linq.Mapping.DatabaseAttribute(Name = ("Chart"))]
+    [Database(Name="Chart")]
     public class ChartDataContext : DataContext
     {
         private static MappingSource mappingSource = new AttributeMappingSource();
